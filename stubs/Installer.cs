@@ -6,6 +6,8 @@ static class Installer
 {
     static void Main()
     {
-        Application.Run( new Form { Text = "MineTra installer stand-in " + Application.ProductVersion } );
+        var form = new Form { Text = "MineTra installer stand-in " + Application.ProductVersion };
+        form.Controls.Add( new Label { Dock = DockStyle.Fill, Text = form.Text + " ran" } );
+        Application.Run( form );
     }
 }

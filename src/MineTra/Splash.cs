@@ -24,25 +24,36 @@ namespace MineTra
             m_refreshTimer = new Timer { Interval = 100 };
             m_refreshTimer.Tick += (sender, e) => RefreshState();
             m_refreshTimer.Start();
-            RefreshState();
         }
 
         // Show the current step of the launcher and, while downloading or unpacking, its progress
         private void RefreshState()
         {
             AppContext appContext = Program.appContext;
+            string text;
             switch( appContext.state )
             {
                 case AppContext.State.Downloading:
-                    m_stateLabel.Text = String.Format( "Downloading... {0:0}%", appContext.downloadProgress * 100 );
+                    text = String.Format( "Downloading... {0:0}%", appContext.downloadProgress * 100 );
                     break;
                 case AppContext.State.Inflating:
-                    m_stateLabel.Text = String.Format( "Unpacking... {0:0}%", appContext.extractProgress * 100 );
+                    text = String.Format( "Unpacking... {0:0}%", appContext.extractProgress * 100 );
                     break;
                 default:
-                    m_stateLabel.Text = appContext.state + "...";
+                    text = appContext.state + "...";
                     break;
             }
+
+            if( text != m_stateLabel.Text && m_stateLabel.IsHandleCreated )
+            {
+                // The label paints no background: clear the old text first
+                using( Graphics graphics = m_stateLabel.CreateGraphics() )
+                {
+                    graphics.Clear( BackColor );
+                }
+            }
+
+            m_stateLabel.Text = text;
         }
 
         // A second start of the launcher asks the running one to come back
