@@ -2,7 +2,6 @@ using System.CodeDom.Compiler;
 using System.IO;
 using System.Text;
 using System.Threading;
-using System.Windows.Forms;
 using Ionic.Zip;
 using Microsoft.CSharp;
 using MineTra.Version;
@@ -37,7 +36,8 @@ namespace MineTra.Tests
             using( var server = new TestServer() )
             {
                 new LocalCache().Empty();
-                server.files["/version.xml"] = Encoding.UTF8.GetBytes( TestServer.Manifest(Application.ProductVersion, "2.0.0.0") );
+                // The launcher's own version: Application.ProductVersion read from the tests is the test assembly's
+                server.files["/version.xml"] = Encoding.UTF8.GetBytes( TestServer.Manifest("1.0.0.0", "2.0.0.0") );
                 server.files["/client.zip"] = ClientArchive( "2.0.0.0" );
 
                 var appContext = new AppContext();
