@@ -30,6 +30,16 @@ namespace MineTra.Tests
             }
         }
 
+        // The client started: its mark appears within ten seconds
+        private static void AssertLaunched(string launched)
+        {
+            for( int i = 0; i < 100 && !File.Exists(launched); i++ )
+            {
+                Thread.Sleep( 100 );
+            }
+            Assert.True( File.Exists(launched) );
+        }
+
         [Fact]
         public void RunDownloadsUnpacksAndLaunchesTheClientThenLaunchesItFromTheCache()
         {
@@ -48,19 +58,11 @@ namespace MineTra.Tests
                 Assert.Equal( AppContext.State.Launching, appContext.state );
                 Assert.Equal( "2.0.0.0", localCache.version );
                 Assert.True( File.Exists(Path.Combine(localCache.GetBinaryFolder().FullName, "data", "world.txt")) );
-                for( int i = 0; i < 100 && !File.Exists(launched); i++ )
-                {
-                    Thread.Sleep( 100 );
-                }
-                Assert.True( File.Exists(launched) );
+                AssertLaunched( launched );
 
                 File.Delete( launched );
                 new AppContext().Run();
-                for( int i = 0; i < 100 && !File.Exists(launched); i++ )
-                {
-                    Thread.Sleep( 100 );
-                }
-                Assert.True( File.Exists(launched) );
+                AssertLaunched( launched );
                 Assert.Equal( new[] { "/version.xml", "/client.zip", "/version.xml" }, server.requests );
             }
         }
