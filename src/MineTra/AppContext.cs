@@ -183,7 +183,7 @@ namespace MineTra
                     {
                         dialogResult = MessageBox.Show(Resources.TEXT_ERROR_CONNECTION_TEXT, Resources.TEXT_ERROR_CONNECTION_TITLE, MessageBoxButtons.RetryCancel, ERROR_CONNECTION_ICON);
                     }
-                } while( m_versionUpdater.error && dialogResult != DialogResult.Cancel );
+                } while( ( m_versionUpdater.error || m_versionUpdater.result == null ) && dialogResult != DialogResult.Cancel );
 
                 if( dialogResult == DialogResult.Cancel )
                 {
@@ -218,7 +218,7 @@ namespace MineTra
                     {
                         dialogResult = MessageBox.Show(Resources.TEXT_ERROR_CONNECTION_TEXT, Resources.TEXT_ERROR_CONNECTION_TITLE, MessageBoxButtons.RetryCancel, ERROR_CONNECTION_ICON);
                     }
-                } while( m_versionUpdater.error && dialogResult != DialogResult.Cancel );
+                } while( ( m_versionUpdater.error || m_versionUpdater.result == null ) && dialogResult != DialogResult.Cancel );
 
                 if( dialogResult == DialogResult.Cancel )
                 {
