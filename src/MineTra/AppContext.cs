@@ -266,7 +266,6 @@ namespace MineTra
             {
                 try
                 {
-                    int id = process.Id;
                     process.WaitForInputIdle();
                     return ProcResult.Success;
                 }
@@ -283,7 +282,6 @@ namespace MineTra
             {
                 try
                 {
-                    int id = process.Id;
                     process.WaitForInputIdle();
                     return ProcResult.Success;
                 }
