@@ -109,7 +109,7 @@ namespace MineTra
                                         file.Extract( extractFolder, Ionic.Zip.ExtractExistingFileAction.OverwriteSilently );
                                         entriesExtracted++;
 
-                                        extractProgress = (float)entriesExtracted / (float)totalEntries;
+                                        extractProgress = (float)entriesExtracted / totalEntries;
                                     }
                                 }
 

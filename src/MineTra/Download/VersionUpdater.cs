@@ -25,7 +25,7 @@ namespace MineTra.Download
             {
                 if( e.TotalBytesToReceive > 0 )
                 {
-                    progress = (float)e.BytesReceived / (float)e.TotalBytesToReceive;
+                    progress = (float)e.BytesReceived / e.TotalBytesToReceive;
                 }
             };
             webClient.DownloadDataCompleted += (sender, e) =>
